@@ -10,7 +10,7 @@ using SapGateway.ComBridge.ServiceReference;
 
 namespace SapBridgeService {
 
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class SapBridgeService : ISapBridgeContract {
 
         private bool loggedIn;
@@ -26,7 +26,7 @@ namespace SapBridgeService {
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData) {
             Provider("AS_GetRecords", ProviderName, Count, Options, CommandText, Params, OwnerData);
             RecsOut = Params.Length;
-            return ProviderName + "|" + CommandText + "|" + Text(Params);
+            return ProviderName + "|" + Text(CommandText) + "|" + Text(Params);
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data) {
