@@ -126,7 +126,7 @@ namespace SapBridgeService {
         }
 
         /// <summary>Renders a value: arrays as their items, byte[] packets as hex.</summary>
-        public static string Text(object value) {
+        private static string Text(object value) {
             if (value is byte[] bytes) {
                 return BitConverter.ToString(bytes);
             }
