@@ -415,12 +415,15 @@ namespace SapGateway.ComBridge {
         }
 
         /// <summary>
-        /// The endpoint values are stored for reconnects, and each call replaces the current
-        /// channel without closing the old one.
+        /// The endpoint values are stored for reconnects, and each call aborts the current channel
+        /// before replacing it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB) {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null) {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.ISapBridgeContract>(valueA, valueB).Channel;            
         }
 
