@@ -11,7 +11,8 @@ public static class Example {
         bridge.Set_Appserver(args[0], args[1]);
         object login;
         string error;
-        if (bridge.ProgramLogin(new object[] { args[2], args[3], "01" }, out login, out error) != 0) {
+        int code = bridge.ProgramLogin(new object[] { args[2], args[3], "01" }, out login, out error);
+        if (code == 0 || code == 1) {
             Console.WriteLine("Login failed: " + error);
             return;
         }

@@ -406,9 +406,11 @@ namespace SapGateway.ComBridge {
 
             Set_Appserver(g_valueA, g_valueB);
 
-            // A login result of 1 is treated as failure and raised as a COM error carrying the
-            // service's error text, so a retry never runs against a channel that is not logged in.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) {
+            // A login result of 1 (refused by the service) or 0 (the login call lost its connection
+            // or timed out) is raised as a COM error carrying the error text, so a retry never runs
+            // against a channel that is not logged in.
+            int login = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
+            if (login == 1 || login == 0) {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
 

@@ -57,7 +57,7 @@ namespace SapGateway.ComBridge.Tests {
         public void LoginReturnsServiceDataAndRejectsEmptyPassword() {
             object dataOut;
             string error;
-            Assert.Equal(0, bridge.ProgramLogin(new object[] { "jdoe", "secret", "01" }, out dataOut, out error));
+            Assert.Equal(3, bridge.ProgramLogin(new object[] { "jdoe", "secret", "01" }, out dataOut, out error));
             Assert.Equal(new object[] { "jdoe", "secret", "01" }, (object[])dataOut);
             Assert.Equal("", error);
 

@@ -55,6 +55,10 @@ namespace SapBridgeService {
             OwnerData = CommandText;
         }
 
+        /// <summary>
+        /// Refuses a login without user and password with 1; an accepted login returns the number
+        /// of login items (two or more), as 0 is the bridge's own code for a lost login call.
+        /// </summary>
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError) {
             Log("ProgramLogin", (object)pDataIN);
             loggedIn = pDataIN != null && pDataIN.Length >= 2
@@ -66,7 +70,7 @@ namespace SapBridgeService {
             }
             pDataOUT = pDataIN;
             pStError = "";
-            return 0;
+            return pDataIN.Length;
         }
 
         public int Generic(object[] pDataIN, out object[] pDataOUT) {
