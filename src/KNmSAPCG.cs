@@ -24,8 +24,8 @@ namespace SapGateway.ComBridge {
         private object g_data_in;
         private object g_data_out;
  	    private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_service;
         
         /// <summary>
         /// Forwards a Midas update packet. On a lost connection or timeout it reconnects once and
@@ -404,7 +404,7 @@ namespace SapGateway.ComBridge {
         /// </summary>
         private void InicializaServer() {
 
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
 
             // A login result of 1 (refused by the service) or 0 (the login call lost its connection
             // or timed out) is raised as a COM error carrying the error text, so a retry never runs
@@ -420,13 +420,13 @@ namespace SapGateway.ComBridge {
         /// The endpoint values are stored for reconnects, and each call aborts the current channel
         /// before replacing it.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB) {
-            g_valueA = valueA;
-            g_valueB = valueB;
+        public void Set_Appserver(string server, string service) {
+            g_server = server;
+            g_service = service;
             if (com != null) {
                 ((System.ServiceModel.IClientChannel)com).Abort();
             }
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.ISapBridgeContract>(valueA, valueB).Channel;            
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.ISapBridgeContract>(server, service).Channel;            
         }
 
         private void OnChannelFaulted(object sender, EventArgs e) {
@@ -455,7 +455,7 @@ namespace SapGateway.ComBridge {
     [Guid("5698A095-710A-4B53-8933-CEE238EAC3F6")]
     [ComVisible(true)]
     public interface ISapAppServerBridge {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string service);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();
