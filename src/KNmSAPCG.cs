@@ -217,9 +217,8 @@ namespace SapGateway.ComBridge {
                 // The login input is kept before the call so a later reconnect can log in again
                 // with the same data, even if this call fails.
                 g_data_in = p_data_in;
-                object[] xp_data_in = ((object[])p_data_in);
                 object[] xp_data_out;
-                int results = com.ProgramLogin(xp_data_in, out xp_data_out, out p_txtError);
+                int results = com.ProgramLogin((object[])p_data_in, out xp_data_out, out p_txtError);
                 p_data_out = xp_data_out;
                 return results;
 	        } catch (System.ServiceModel.FaultException e) {
@@ -307,9 +306,8 @@ namespace SapGateway.ComBridge {
 
         public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT) {
 	        try {
-                object[] xpArrPrograma = ((object[])pArrPrograma);
                 object[] xpDataOUT;
-                com.BuscarPathProgramaArreglo(xpArrPrograma, pStParams, pStTipUsua, pStCodUsua, out xpDataOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out xpDataOUT);
                 pDataOUT = xpDataOUT;
 	        } catch (System.ServiceModel.FaultException e) {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
@@ -324,9 +322,7 @@ namespace SapGateway.ComBridge {
 
         public int GenerarRMT(object pDataIN) {
 	        try {
-                object[] xpDataIN = ((object[]) pDataIN);
-                int results = com.GenerarRMT(xpDataIN);
-                return results;
+                return com.GenerarRMT((object[]) pDataIN);
 	        } catch (System.ServiceModel.FaultException e) {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
 	        } catch (System.ServiceModel.CommunicationException e) {
@@ -340,8 +336,7 @@ namespace SapGateway.ComBridge {
 
         public void AsignaEmpresa(object pDataIN) {
 	        try {
-                object[] xpDataIN = ((object[]) pDataIN);
-                com.AsignaEmpresa(xpDataIN);
+                com.AsignaEmpresa((object[]) pDataIN);
 	        } catch (System.ServiceModel.FaultException e) {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
 	        } catch (System.ServiceModel.CommunicationException e) {
@@ -359,9 +354,8 @@ namespace SapGateway.ComBridge {
 
                 // The input is cast again in each retry branch because variables declared inside
                 // the try block are out of scope in the catch blocks.
-                object[] varData = ((object[])pDataIN);
                 object[] xpDataOut;
-                int results = com.EjecutarSQL(varData, out xpDataOut, out pStError);
+                int results = com.EjecutarSQL((object[])pDataIN, out xpDataOut, out pStError);
                 pDataOUT = xpDataOut;
                 return results;
 	        } catch (System.ServiceModel.FaultException e) {
@@ -372,18 +366,16 @@ namespace SapGateway.ComBridge {
                 // trigger one reconnect and a retry.
                 InicializaServer();
 
-                object[] varData = ((object[])pDataIN);
                 object[] xpDataOut;
-                int results = com.EjecutarSQL(varData, out xpDataOut, out pStError);
+                int results = com.EjecutarSQL((object[])pDataIN, out xpDataOut, out pStError);
                 pDataOUT = xpDataOut;
                 return results;
 	        } catch (System.TimeoutException e) {
 
                 InicializaServer();
 
-                object[] varData = ((object[])pDataIN);
                 object[] xpDataOut;
-                int results = com.EjecutarSQL(varData, out xpDataOut, out pStError);
+                int results = com.EjecutarSQL((object[])pDataIN, out xpDataOut, out pStError);
                 pDataOUT = xpDataOut;
                 return results;
 	        } catch (System.Exception e) {
