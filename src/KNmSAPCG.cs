@@ -80,7 +80,7 @@ namespace SapGateway.ComBridge {
 	        object[] varParams;
 	        // The service takes a parameter array, so a single value, including the empty string
 	        // set above, is wrapped into a one-element array.
-	        if (Params is object[] && !(Params is DBNull)) {
+	        if (Params is object[]) {
 		        varParams = ((object[]) Params);
 	        } else {
 			
